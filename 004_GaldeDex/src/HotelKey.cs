@@ -1,0 +1,27 @@
+namespace GaldeDex
+{
+	/// <summary>
+	/// Ключ отеля. 100 000 - 999 999.
+	/// </summary>
+	public class HotelKey
+	{
+		public int Value { get; }
+		public const int Min = 100_000;
+		public const int Max = 999_999;
+
+		private HotelKey(int value)
+		{
+			Value = value;
+		}
+
+		/// <summary>
+		/// Returns null instead of throwing when the value is outside 100 000 to 999 999 inclusive.
+		/// </summary>
+		public static HotelKey Create(int value)
+		{
+			if ((value >= Min) && (value <= Max))
+				return new HotelKey(value);
+			return null;
+		}
+	}
+}

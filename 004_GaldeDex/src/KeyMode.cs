@@ -1,0 +1,15 @@
+namespace GaldeDex
+{
+    /// <summary>
+    /// The B keys start at 4, so bit 2 selects key B and the low bits the slot.
+    /// </summary>
+    public enum KeyMode : byte
+    {
+        KeyA0 = 0x00,
+        KeyA1 = 0x01,
+        KeyA2 = 0x02,
+        KeyB0 = 0x04,
+        KeyB1 = 0x05,
+        KeyB2 = 0x06
+    }
+}
