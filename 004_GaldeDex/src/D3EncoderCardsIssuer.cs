@@ -5,7 +5,7 @@ namespace GaldeDex
 {
     /// <summary>
     /// Thin wrappers over the native encoder. Each public method converts .NET types to the native
-    /// layout and casts the returned byte to OrbitaCardsLibError. No method throws on a library
+    /// layout and casts the returned byte to IxdezoCardsLibError. No method throws on a library
     /// failure, so callers must check the returned code.
     /// </summary>
     public static class D3EncoderCardsIssuer
@@ -136,9 +136,9 @@ namespace GaldeDex
         /// Создать карту очистки
         /// </summary>
         /// <returns></returns>
-        public static OrbitaCardsLibError ClearCard()
+        public static IxdezoCardsLibError ClearCard()
         {
-            return (OrbitaCardsLibError)clear_card();
+            return (IxdezoCardsLibError)clear_card();
         }
 
         /// <summary>
@@ -150,10 +150,10 @@ namespace GaldeDex
         /// <param name="room_number">Номер комнаты</param>
         /// <param name="room_type">Тип комнаты (внутреннего рубильника)</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError RoomCard(int hotel_key, int card_number, byte building_id, short room_number, InnerDoor room_type)
+        public static IxdezoCardsLibError RoomCard(int hotel_key, int card_number, byte building_id, short room_number, InnerDoor room_type)
         {
             // InnerDoor is narrowed to a byte, so only enum values from 0 to 255 survive the cast.
-            return (OrbitaCardsLibError)room_card(hotel_key, card_number, building_id, room_number, (byte)room_type);
+            return (IxdezoCardsLibError)room_card(hotel_key, card_number, building_id, room_number, (byte)room_type);
         }
 
         /// <summary>
@@ -162,9 +162,9 @@ namespace GaldeDex
         /// <param name="hotel_key">Первый ключ отеля</param>
         /// <param name="card_number">Второй ключ отеля (НЕ НОМЕР КАРТЫ)</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError GateCard(int hotel_key, int card_number)
+        public static IxdezoCardsLibError GateCard(int hotel_key, int card_number)
         {
-            return (OrbitaCardsLibError)gate_card(hotel_key, card_number);
+            return (IxdezoCardsLibError)gate_card(hotel_key, card_number);
         }
 
         /// <summary>
@@ -174,9 +174,9 @@ namespace GaldeDex
         /// <param name="card_number">Второй ключ отеля (НЕ НОМЕР КАРТЫ)</param>
         /// <param name="building_id">Id корпуса</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError BuildingCard(int hotel_key, int card_number, byte building_id)
+        public static IxdezoCardsLibError BuildingCard(int hotel_key, int card_number, byte building_id)
         {
-            return (OrbitaCardsLibError)building_card(hotel_key, card_number, building_id);
+            return (IxdezoCardsLibError)building_card(hotel_key, card_number, building_id);
         }
 
         /// <summary>
@@ -187,9 +187,9 @@ namespace GaldeDex
         /// <param name="building_id">Id корпуса</param>
         /// <param name="floor">Номер этажа</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError FloorCard(int hotel_key, int card_number, byte building_id, byte floor)
+        public static IxdezoCardsLibError FloorCard(int hotel_key, int card_number, byte building_id, byte floor)
         {
-            return (OrbitaCardsLibError)floor_card(hotel_key, card_number, building_id, floor);
+            return (IxdezoCardsLibError)floor_card(hotel_key, card_number, building_id, floor);
         }
 
         /// <summary>
@@ -199,9 +199,9 @@ namespace GaldeDex
         /// <param name="card_number">Второй ключ отеля (НЕ НОМЕР КАРТЫ)</param>
         /// <param name="room_id">Номер комнаты</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError SharedRoomCard(int hotel_key, int card_number, byte room_id)
+        public static IxdezoCardsLibError SharedRoomCard(int hotel_key, int card_number, byte room_id)
         {
-            return (OrbitaCardsLibError)shared_room_card(hotel_key, card_number, room_id);
+            return (IxdezoCardsLibError)shared_room_card(hotel_key, card_number, room_id);
         }
 
         /// <summary>
@@ -212,9 +212,9 @@ namespace GaldeDex
         /// <param name="building_id">Id корпуса</param>
         /// <param name="group_id">Id группы</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError GroupCard(int hotel_key, int card_number, byte building_id, byte group_id)
+        public static IxdezoCardsLibError GroupCard(int hotel_key, int card_number, byte building_id, byte group_id)
         {
-            return (OrbitaCardsLibError)group_card(hotel_key, card_number, building_id, group_id);
+            return (IxdezoCardsLibError)group_card(hotel_key, card_number, building_id, group_id);
         }
 
         /// <summary>
@@ -224,11 +224,11 @@ namespace GaldeDex
         /// <param name="card_number">Второй ключ отеля (НЕ НОМЕР КАРТЫ)</param>
         /// <param name="date">Время</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError TimeCard(int hotel_key, int card_number, DateTime date)
+        public static IxdezoCardsLibError TimeCard(int hotel_key, int card_number, DateTime date)
         {
             // The date goes through GetUnixTime with no time zone conversion. Pass the wall-clock
             // time the locks should display, and keep its Kind consistent with the other dates.
-            return (OrbitaCardsLibError)time_card(hotel_key, card_number, date.GetUnixTime());
+            return (IxdezoCardsLibError)time_card(hotel_key, card_number, date.GetUnixTime());
         }
 
         /// <summary>
@@ -237,9 +237,9 @@ namespace GaldeDex
         /// <param name="hotel_key">Первый ключ отеля</param>
         /// <param name="version">Версия карты</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError DataCard(int hotel_key, byte version)
+        public static IxdezoCardsLibError DataCard(int hotel_key, byte version)
         {
-            return (OrbitaCardsLibError)data_card(hotel_key, version);
+            return (IxdezoCardsLibError)data_card(hotel_key, version);
         }
 
         /// <summary>
@@ -248,9 +248,9 @@ namespace GaldeDex
         /// <param name="hotel_key">Первый ключ отеля</param>
         /// <param name="card_number">Второй ключ отеля (НЕ НОМЕР КАРТЫ)</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError BlockingCard(int hotel_key, int card_number)
+        public static IxdezoCardsLibError BlockingCard(int hotel_key, int card_number)
         {
-            return (OrbitaCardsLibError)blocking_card(hotel_key, card_number);
+            return (IxdezoCardsLibError)blocking_card(hotel_key, card_number);
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace GaldeDex
         /// <param name="shared_rooms">Массив с номерами комнат</param>
         /// <param name="cannot_open_deadbolt">Запрет открытия защелки</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError MasterCard(
+        public static IxdezoCardsLibError MasterCard(
             int hotel_key, int card_number, byte version,
             byte[] shared_rooms = null,
             bool cannot_open_deadbolt = false)
@@ -270,7 +270,7 @@ namespace GaldeDex
             // The count is derived from the array so the two can never disagree. A null array
             // sends a null pointer with a count of 0. An array longer than 255 wraps in the byte
             // cast, for example 256 elements become 0 and 300 become 44.
-            return (OrbitaCardsLibError)master_card(hotel_key, card_number, version,
+            return (IxdezoCardsLibError)master_card(hotel_key, card_number, version,
                 shared_rooms, (byte)(shared_rooms?.Length ?? 0),
                 cannot_open_deadbolt);
         }
@@ -284,14 +284,14 @@ namespace GaldeDex
         /// <param name="shared_rooms">Массив с номерами комнат</param>
         /// <param name="power_controls">Массив с номерами комнат, где карта может открывать рассиватель в 24ч доступе</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError EmergencyCard(
+        public static IxdezoCardsLibError EmergencyCard(
             int hotel_key, int card_number, byte version,
             byte[] shared_rooms = null,
             byte[] power_controls = null)
         {
             // Both counts come from their own arrays, and null becomes 0. The same byte wrap
             // applies above 255 elements.
-            return (OrbitaCardsLibError)emergency_card(hotel_key, card_number, version,
+            return (IxdezoCardsLibError)emergency_card(hotel_key, card_number, version,
                 shared_rooms, (byte)(shared_rooms?.Length ?? 0),
                 power_controls, (byte)(power_controls?.Length ?? 0));
         }
@@ -311,7 +311,7 @@ namespace GaldeDex
         /// <param name="is_cancel">Является ли карта отменой другой, выданной ранее (если да, то указывается ее номер)</param>
         /// <param name="cancel_card_number">Номер карты, которую отменяет данная</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError MaintenanceCard(
+        public static IxdezoCardsLibError MaintenanceCard(
             int hotel_key, int card_number, DateTime from_date, DateTime to_date,
             byte building, short room_number, byte opens_count,
             byte[] shared_rooms = null,
@@ -320,7 +320,7 @@ namespace GaldeDex
         {
             // Both dates are converted independently. Nothing here checks that from_date is
             // earlier than to_date; ordering is left to the caller or the native library.
-            return (OrbitaCardsLibError)maintenance_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
+            return (IxdezoCardsLibError)maintenance_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
                 building, room_number, opens_count,
                 shared_rooms, (byte)(shared_rooms?.Length ?? 0),
                 power_controls, (byte)(power_controls?.Length ?? 0),
@@ -341,7 +341,7 @@ namespace GaldeDex
         /// <param name="is_cancel">Является ли карта отменой другой, выданной ранее (если да, то указывается ее номер)</param>
         /// <param name="cancelled_card_number">Номер карты, которую отменяет данная</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError BuildingsCard(
+        public static IxdezoCardsLibError BuildingsCard(
             int hotel_key, int card_number, DateTime from_date, DateTime to_date,
             byte[] buildings,
             byte[] shared_rooms = null,
@@ -350,7 +350,7 @@ namespace GaldeDex
         {
             // A null buildings array is passed through as a null pointer with a count of 0. Any
             // rejection of an empty building list is left to the native side.
-            return (OrbitaCardsLibError)buildings_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
+            return (IxdezoCardsLibError)buildings_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
                 buildings, (byte)(buildings?.Length ?? 0),
                 shared_rooms, (byte)(shared_rooms?.Length ?? 0),
                 power_controls, (byte)(power_controls?.Length ?? 0),
@@ -375,7 +375,7 @@ namespace GaldeDex
         /// <param name="is_cancel">Является ли карта отменой другой, выданной ранее (если да, то указывается ее номер)</param>
         /// <param name="cancelled_card_number">Номер карты, которую отменяет данная</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError FloorsCard(
+        public static IxdezoCardsLibError FloorsCard(
             int hotel_key, int card_number, DateTime from_date, DateTime to_date,
             DateTime from1, DateTime to1, DateTime from2, DateTime to2, byte building_id,
             byte[] floors,
@@ -386,7 +386,7 @@ namespace GaldeDex
             // Only the hour and minute of each window are kept; the date part and seconds are
             // dropped. For example, 18:45 becomes 18 * 60 + 45 = 1125, and the maximum is 23:59,
             // which gives 1439.
-            return (OrbitaCardsLibError)floors_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
+            return (IxdezoCardsLibError)floors_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
                 (ushort)(from1.Hour * 60 + from1.Minute), (ushort)(to1.Hour * 60 + to1.Minute),
                 (ushort)(from2.Hour * 60 + from2.Minute), (ushort)(to2.Hour * 60 + to2.Minute),
                 building_id, floors, (byte)(floors?.Length ?? 0),
@@ -413,7 +413,7 @@ namespace GaldeDex
         /// <param name="is_cancel">Является ли карта отменой другой, выданной ранее (если да, то указывается ее номер)</param>
         /// <param name="cancelled_card_number">Номер карты, которую отменяет данная</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError GroupsCard(
+        public static IxdezoCardsLibError GroupsCard(
             int hotel_key, int card_number, DateTime from_date, DateTime to_date,
             DateTime from1, DateTime to1, DateTime from2, DateTime to2, byte building_id,
             byte[] groups,
@@ -423,7 +423,7 @@ namespace GaldeDex
         {
             // The windows are encoded the same way as in FloorsCard: minutes since midnight, with
             // the date and seconds discarded.
-            return (OrbitaCardsLibError)groups_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
+            return (IxdezoCardsLibError)groups_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
                 (ushort)(from1.Hour * 60 + from1.Minute), (ushort)(to1.Hour * 60 + to1.Minute),
                 (ushort)(from2.Hour * 60 + from2.Minute), (ushort)(to2.Hour * 60 + to2.Minute),
                 building_id, groups, (byte)(groups?.Length ?? 0),
@@ -448,7 +448,7 @@ namespace GaldeDex
         /// <param name="is_cancel">Является ли карта отменой другой, выданной ранее (если да, то указывается ее номер)</param>
         /// <param name="cancelled_card_number">Номер карты, которую отменяет данная</param>
         /// <returns></returns>
-        public static OrbitaCardsLibError GuestCard(
+        public static IxdezoCardsLibError GuestCard(
             int hotel_key, int card_number, DateTime from_date, DateTime to_date,
             byte building_id, bool is_lux, short[] rooms, 
             byte[] inner_rooms = null, 
@@ -459,7 +459,7 @@ namespace GaldeDex
             // Rooms are marshalled as an array of shorts while the inner and shared rooms are
             // marshalled as bytes. Changing an element type here requires changing the matching
             // import.
-            return (OrbitaCardsLibError)guest_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
+            return (IxdezoCardsLibError)guest_card(hotel_key, card_number, from_date.GetUnixTime(), to_date.GetUnixTime(),
                 building_id, is_lux, rooms, (byte)(rooms?.Length ?? 0),
                 inner_rooms, (byte)(inner_rooms?.Length ?? 0),
                 shared_rooms, (byte)(shared_rooms?.Length ?? 0),

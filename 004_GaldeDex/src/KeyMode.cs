@@ -10,6 +10,10 @@ namespace GaldeDex
         KeyA2 = 0x02,
         KeyB0 = 0x04,
         KeyB1 = 0x05,
-        KeyB2 = 0x06
+        KeyB2 = 0x06,
+        // Key kinds of the card dispenser's AuthSector, each of which authenticates with key A.
+        A = 0x08,
+        AAndB = 0x09,
+        BWithAccessSetting = 0x0A
     }
 }

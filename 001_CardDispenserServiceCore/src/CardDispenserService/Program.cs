@@ -1,5 +1,4 @@
 using CardDispenserService.Networking;
-using CardDispenserService.Properties;
 using CardDispenserService.Utils;
 using CardDispenserServiceCore.CardDispenser;
 using NLog;

@@ -95,7 +95,7 @@ namespace GaldeDex.Utils
             }
         }
 
-        public static SettingsCardType GetSettingType(byte b)
+        public static SettingsCardType GetSettingType(this byte b)
         {
             switch (b)
             {
@@ -123,7 +123,7 @@ namespace GaldeDex.Utils
         /// Accepts only 1 to 3; zero and anything above 3 give Unknown, so the enum values must
         /// stay equal to the raw bytes.
         /// </summary>
-        public static SharedDoorType GetSharedDoor(byte b)
+        public static SharedDoorType GetSharedDoor(this byte b)
         {
             if (b != 0 && b <= 3)
                 return (SharedDoorType)b;
@@ -146,7 +146,7 @@ namespace GaldeDex.Utils
         /// Suite doors use bytes 0x0d to 0x11, while Standart is 0x00; every other byte gives
         /// Unknown.
         /// </summary>
-        public static InnerDoor GetDoorType(byte b)
+        public static InnerDoor GetDoorType(this byte b)
         {
             switch (b)
             {
@@ -194,10 +194,10 @@ namespace GaldeDex.Utils
         public static bool CheckHotelKey(int hotelKey) =>
             hotelKey >= 100000 && hotelKey <= 999999;
 
-        public static bool CheckCardNumber(int cardNumber) =>
+        public static bool CheckCardNumber(this int cardNumber) =>
             cardNumber >= 100000 && cardNumber <= 999999;
 
-        public static bool CheckBuildingId(byte buildingId) =>
+        public static bool CheckBuildingId(this byte buildingId) =>
             buildingId >= 1 && buildingId <= 16;
 
         /// <summary>
@@ -210,10 +210,10 @@ namespace GaldeDex.Utils
         }
             
 
-        public static bool CheckFloor(byte floor) =>
+        public static bool CheckFloor(this byte floor) =>
             floor >= 1 && floor <= 96;
 
-        public static bool CheckFloors(IEnumerable<byte> floors)
+        public static bool CheckFloors(this IEnumerable<byte> floors)
         {
             var len = floors.Count();
             return floors.All(f => CheckFloor(f)) && len >= 1 && len <= 0x8;
@@ -223,7 +223,7 @@ namespace GaldeDex.Utils
         /// Room numbers are floor times 100 plus room, so 101 to 9699 with no room 00; for example
         /// 1205 passes and 1200 fails.
         /// </summary>
-        public static bool CheckRoomNumber(int roomNumber) =>
+        public static bool CheckRoomNumber(this int roomNumber) =>
             roomNumber >= 101 && roomNumber % 100 != 0 && roomNumber <= 9699;
 
         public static bool CheckRoomsNumbers(IEnumerable<int> roomsNumbers)
@@ -236,7 +236,7 @@ namespace GaldeDex.Utils
         /// Only enum values 1 to 5 are valid; Standart or Unknown fail unless they fall in that
         /// range.
         /// </summary>
-        public static bool CheckInnerDoor(InnerDoor innerDoor)
+        public static bool CheckInnerDoor(this InnerDoor innerDoor)
         {
             var value = (int)innerDoor;
             return value >= 1 && value <= 5;
@@ -268,10 +268,10 @@ namespace GaldeDex.Utils
             
         public static bool CheckAllAccessCardVersion(byte version) => version > 0;
 
-        public static bool CheckSharedRoomId(byte roomId) =>
+        public static bool CheckSharedRoomId(this byte roomId) =>
             roomId >= 1 && roomId <= 8;
 
-        public static bool CheckGroupId(byte groupId) => groupId > 0;
+        public static bool CheckGroupId(this byte groupId) => groupId > 0;
 
         /// <summary>
         /// Packs a two-digit decimal into BCD, with tens in the high nibble; 42 becomes 0x42.
@@ -285,7 +285,7 @@ namespace GaldeDex.Utils
         /// Reverses the BCD packing: 0x42 becomes 42. Nibbles above 9 are not rejected, so 0x1A
         /// gives 20.
         /// </summary>
-        public static int ByteToInt(byte x)
+        public static int ByteToInt(this byte x)
         {
             return (x / 0x10) * 10 + x % 0x10;
         }
@@ -342,7 +342,7 @@ namespace GaldeDex.Utils
         /// Lists the 1-based positions of the set bits, lowest first: 0b00000101 gives 1 and 3, and
         /// zero gives an empty list.
         /// </summary>
-        public static IEnumerable<byte> GetSharedFromByte(byte x)
+        public static IEnumerable<byte> GetSharedFromByte(this byte x)
         {
             var ret = new List<byte>();
             byte i = 0;

@@ -73,7 +73,7 @@ namespace CardDispenserService.Utils
                             break;
                     }
                 }
-                return new ServiceSettings(tcpServerPort: (ushort)tcpServerPort, dispenserComPort: (byte)dispenserComPort, dispenserBaudRate: (uint)dispenserBaudRate);
+                return new ServiceSettings(serverPort: (ushort)tcpServerPort, comport: (byte)dispenserComPort, baudRate: (uint)dispenserBaudRate);
             }
             catch (System.ObjectDisposedException e)
             {

@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Builds every part (Security.slnx, with dotnet), then runs all tests under Mono, unless --no-tests
+# is given.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+dotnet build Security.slnx -nologo -v quiet
+[ "${1:-}" = "--no-tests" ] && exit 0
+
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net452/xunit.console.exe"
+registry=$(mktemp -d)
+trap 'rm -rf "$registry"' EXIT
+status=0
+LD_LIBRARY_PATH="$PWD/build/native" MONO_REGISTRY_PATH="$registry" \
+  mono "$runner" tests/Security.Tests/bin/Debug/net48/Security.Tests.dll -noappdomain -xml build/tests.xml || status=$?
+# The plain closing line: counts from the runner's report.
+grep -o '<assembly [^>]*>' build/tests.xml | sed -E 's/.* passed="([0-9]+)" failed="([0-9]+)".*/\1 passed, \2 failed/'
+exit "$status"
