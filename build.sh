@@ -1,8 +1,11 @@
 #!/usr/bin/env bash
-# Builds every part (Security.slnx, with dotnet), then runs all tests under Mono, unless --no-tests
-# is given.
+# Builds every part: the native stand-ins in stubs/ (gcc, into build/native) and Security.slnx
+# (dotnet). Then runs all tests under Mono, unless --no-tests is given.
 set -euo pipefail
 cd "$(dirname "$0")"
+
+mkdir -p build/native
+gcc -Wall -shared -fPIC -O2 -o build/native/libAD3_API.so stubs/ad3_api.c stubs/card_image.c
 
 dotnet build Security.slnx -nologo -v quiet
 [ "${1:-}" = "--no-tests" ] && exit 0
