@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CardDispenserServiceClient
+{
+    public partial class App : Application
+    {
+    }
+}
