@@ -1,6 +1,6 @@
 using CardDispenserServiceSettings.Services;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace CardDispenserServiceSettings.ViewModel
 {

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CardDispenserServiceSettings
+{
+    public partial class App : Application
+    {
+    }
+}
