@@ -7,6 +7,7 @@ cd "$(dirname "$0")"
 mkdir -p build/native
 gcc -Wall -shared -fPIC -O2 -o build/native/libAD3_API.so stubs/ad3_api.c stubs/card_image.c
 gcc -Wall -shared -fPIC -O2 -o build/native/libdcrf32.so stubs/dcrf32.c stubs/card_image.c
+gcc -Wall -shared -fPIC -O2 -o build/native/liborbitacards.so stubs/orbitacards.c
 
 dotnet build Security.slnx -nologo -v quiet
 [ "${1:-}" = "--no-tests" ] && exit 0

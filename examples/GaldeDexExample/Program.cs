@@ -9,12 +9,22 @@ using GaldeDex.Utils;
 namespace GaldeDexExample
 {
     /// <summary>
-    /// Reads the card on the desk encoder (over USB) and prints what it is.
+    /// Reads the card on the desk encoder (over USB) and prints what it is, or with
+    /// "issue HOTEL_KEY CARD_NUMBER BUILDING ROOM FROM TO" issues a guest card through the native
+    /// card library.
     /// </summary>
     static class Program
     {
-        static int Main()
+        static int Main(string[] args)
         {
+            if (args.Length == 7 && args[0] == "issue")
+            {
+                var issued = D3EncoderCardsIssuer.GuestCard(int.Parse(args[1]), int.Parse(args[2]),
+                    DateTime.Parse(args[5]), DateTime.Parse(args[6]), byte.Parse(args[3]), false,
+                    new[] { short.Parse(args[4]) });
+                Console.WriteLine($"Result: {issued}");
+                return issued == IxdezoCardsLibError.Success ? 0 : 1;
+            }
             using (var encoder = new IxdezoEncoder(new D3CardEncoder()))
             {
                 IxdezoCard card = null;
