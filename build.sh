@@ -16,6 +16,7 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 registry=$(mktemp -d)
 trap 'rm -rf "$registry"' EXIT
 status=0
+rm -f build/tests.xml
 LD_LIBRARY_PATH="$PWD/build/native" MONO_REGISTRY_PATH="$registry" \
   mono "$runner" tests/Security.Tests/bin/Debug/net48/Security.Tests.dll -noappdomain -xml build/tests.xml || status=$?
 # The plain closing line: counts from the runner's report.

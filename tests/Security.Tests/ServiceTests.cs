@@ -133,6 +133,7 @@ namespace Security.Tests
         {
             var answer = SendLine(_port, "{\"request\":1,\"args\":{\"moveMode\":9}}");
             Assert.Equal(ServiceResult.IncorrectParameter, Serializer.Deserialize<TcpServerAnswer>(answer).result);
+            Assert.Equal(ServiceResult.IncorrectParameter, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "{\"request\":1}")).result);
         }
 
         [Fact]
@@ -162,6 +163,14 @@ namespace Security.Tests
         public void GuestCardNeedsValidValuesAndACardAtTheReader()
         {
             Assert.Equal(ServiceResult.IncorrectParameter, Send<object>(_port, GuestCardRequest(99999)).result);
+            Assert.Equal(ServiceResult.IncorrectParameter, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "{\"request\":2}")).result);
+            var noRooms = GuestCardRequest(123456);
+            noRooms.args.rooms = null;
+            Assert.Equal(ServiceResult.IncorrectParameter, Send<object>(_port, noRooms).result);
+            Move(MoveType.ToRFPosition);
+            noRooms.args.rooms = new short[0];
+            Assert.Equal(ServiceResult.IncorrectParameter, Send<object>(_port, noRooms).result);
+            Move(MoveType.ToFront);
             Assert.Equal(ServiceResult.NoCardInRfPosition, Send<object>(_port, GuestCardRequest(123456)).result);
             Move(MoveType.ToFrontHoldingPosition);
             Assert.Equal(ServiceResult.NoCardInRfPosition, Send<object>(_port, GuestCardRequest(123456)).result);
@@ -182,10 +191,17 @@ namespace Security.Tests
         public void FailuresAreAnswered()
         {
             Assert.Equal(ServiceResult.IncorrectInput, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "not a request")).result);
+            Assert.Equal(ServiceResult.IncorrectInput, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "")).result);
 
             var ejectNothing = Move(MoveType.ToFront);
             Assert.Equal(ServiceResult.EncoderError, ejectNothing.result);
             Assert.Equal(0x5002, ejectNothing.encoderErrorCode);
+
+            Environment.SetEnvironmentVariable("AD3_CARD", Path.Combine(_cardPath, "missing", "card.bin"));
+            Move(MoveType.ToRFPosition);
+            var unreadableCard = Send<object>(_port, GuestCardRequest(123456));
+            Assert.Equal(ServiceResult.EncoderError, unreadableCard.result);
+            Assert.Equal(0x5005, unreadableCard.encoderErrorCode);
 
             var otherPort = FreePort();
             var noDispenser = StartService(otherPort, comPort: 7);

@@ -252,10 +252,12 @@ namespace CardDispenserService.Networking
             }
             catch (OutOfMemoryException)
             {
+                client.Close();
                 return;
             }
             catch (IOException)
             {
+                client.Close();
                 return;
             }
             string serializedRequestResult = _ProcessMessage(receivedMessage);
@@ -283,7 +285,8 @@ namespace CardDispenserService.Networking
             {
                 return serializer.Serialize(TcpServerAnswer.CreateStateError(ServiceResult.IncorrectInput));
             }
-
+            if (request == null)
+                return serializer.Serialize(TcpServerAnswer.CreateStateError(ServiceResult.IncorrectInput));
 
             DispenserRequestResult dispenserResult;
             object resultValue = null;
@@ -341,6 +344,8 @@ namespace CardDispenserService.Networking
 
         private bool _CheckIssueGuestCardRequestArgs(IssueGuestCardRequestArgs args)
         {
+            if (args?.rooms == null || args.rooms.Length == 0)
+                return false;
             var hotelKey = HotelKey.Create(args.hotelKey);
             var building = Building.Create(args.building);
             var rooms = args.rooms.Select(rId => RoomNumber.Create(rId));
@@ -357,7 +362,7 @@ namespace CardDispenserService.Networking
         }
 
         private bool _CheckMoveCardRequestArgs(MoveCardRequestArgs args)
-            => Enum.IsDefined(typeof(MoveType), args.moveMode);
+            => args != null && Enum.IsDefined(typeof(MoveType), args.moveMode);
 
         private ServiceResult _FromDispenserResult(DispenserResult dispenserResult)
         {

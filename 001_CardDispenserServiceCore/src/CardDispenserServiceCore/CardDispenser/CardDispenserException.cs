@@ -24,7 +24,7 @@ namespace CardDispenserServiceCore.CardDispenser
 		public override string ToString()
 		{
 			// The text is in Russian and reads as the dispenser error code, then its description.
-			return $"Код ошибки диспенсера: {ErrorCode}" + (Message == null ? "" : "Описание: " + Message);
+			return $"Код ошибки диспенсера: {ErrorCode}" + (Message == null ? "" : ". Описание: " + Message);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace CardDispenserServiceCore.CardDispenser
         public void Initialize(InitMode initMode, bool enableCounter)
         {
             uint bytesReceived = 32;
-            var versionBuilder = new StringBuilder();
+            var versionBuilder = new StringBuilder((int)bytesReceived);
             var result = AD3_Initialize(_dispenserHandler, (byte)initMode, enableCounter, versionBuilder, ref bytesReceived);
             _ProcessEncoderResult(result);
             _dllVersion = versionBuilder.ToString();
@@ -103,7 +103,7 @@ namespace CardDispenserServiceCore.CardDispenser
         {
             var passwordType = keyMode == KeyMode.A || keyMode == KeyMode.AAndB || keyMode == KeyMode.BWithAccessSetting;
             var result = AD3_MfVerifyPassword(_dispenserHandler, sector, passwordType, key);
-            if(result != 28416 && result == 28417)
+            if(result != 28416 && result != 28417)
             {
                 _ProcessEncoderResult(result);
             }
