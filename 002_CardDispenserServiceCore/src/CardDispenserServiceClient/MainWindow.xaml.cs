@@ -56,6 +56,11 @@ namespace CardDispenserServiceClient
                 MessageBox.Show("Раздел реестра " + RegistryInfo.RegistryKeyPath + " закрыт для доступа.");
                 return false;
             }
+            catch (System.Security.SecurityException)
+            {
+                MessageBox.Show("Нет прав на доступ к разделу реестра " + RegistryInfo.RegistryKeyPath + ".");
+                return false;
+            }
 
             // Null means the key is absent.
             if (registryServiceKey == null)
@@ -127,10 +132,11 @@ namespace CardDispenserServiceClient
 
         string ReadFromClient(TcpClient client)
         {
-            // Busy-waits on the UI thread until the first bytes of the reply arrive.
+            // Waits on the UI thread, without spinning, until the first bytes of the reply arrive
+            // or the service closes the connection.
             do
             {
-            } while (client.Available == 0);
+            } while (client.Available == 0 && !client.Client.Poll(-1, SelectMode.SelectRead));
 
             var stream = client.GetStream();
 
@@ -147,7 +153,7 @@ namespace CardDispenserServiceClient
 
         /// <summary>
         /// Opens a new loopback connection for each request, logs the request and the reply, and
-        /// deserializes the reply into Answer. Returns null when the connection fails.
+        /// deserializes the reply into Answer. Returns null when the connection fails or no reply comes.
         /// </summary>
         Answer SendRequest<Args, Answer>(TcpClientRequest<Args> request)
             where Args : RequestArgs
@@ -162,6 +168,7 @@ namespace CardDispenserServiceClient
             catch (SocketException ex)
             {
                 OuputTb.Text += (string.Format("Ошибка при подключении к сокету: {0}{1}", ex, Environment.NewLine));
+                client.Close();
                 return default(Answer);
             }
 
@@ -179,7 +186,7 @@ namespace CardDispenserServiceClient
 
             OuputTb.Text += (string.Format("{0}| result: {1}{2}", DateTime.Now.ToString("HH:mm:ss"), Environment.NewLine, result + Environment.NewLine));
 
-            return serializer.Deserialize<Answer>(result);
+            return result == null ? default(Answer) : serializer.Deserialize<Answer>(result);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace CardDispenserServiceCore.CardDispenser
         {
             // Passed by ref, so the driver can change it.
             uint versionArrayLenth = 32;
-            var versionStr = new StringBuilder();
+            var versionStr = new StringBuilder((int)versionArrayLenth);
 
             var result = AD3_Initialize(_dispenserHandler, (byte)initMode, enableCounter, versionStr, ref versionArrayLenth);
             _ProcessEncoderResult(result);
@@ -126,12 +126,11 @@ namespace CardDispenserServiceCore.CardDispenser
         {
             var with_key_A = 
                 keyMode == GaldeDex.KeyMode.Default ||
-                keyMode == GaldeDex.KeyMode.KeyA ||
-                keyMode == GaldeDex.KeyMode.KeyB;
+                keyMode == GaldeDex.KeyMode.KeyA;
 
             var result = AD3_MfVerifyPassword(_dispenserHandler, sector, with_key_A, key);
             if(result != 0x6F00 &&
-            result == 0x6F01)
+            result != 0x6F01)
                 _ProcessEncoderResult(result);
             
             // Only a zero result counts as authenticated, and only then is the sector remembered.
@@ -324,7 +323,7 @@ namespace CardDispenserServiceCore.CardDispenser
         {
             return
                 string.Format("Код ошибки диспенсера: {0}", ErrorCode) +
-                (Message == null ? "" : "Описание: " + Message);
+                (Message == null ? "" : ". Описание: " + Message);
         }
     }
 }
