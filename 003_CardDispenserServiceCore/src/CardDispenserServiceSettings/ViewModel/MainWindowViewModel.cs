@@ -226,6 +226,11 @@ namespace CardDispenserServiceSettings.ViewModel
                 _dialogsService.ShowMessageBox("Ошибка реестра", @"Раздел реестра LocalMachine\CardDispenserService закрыт для доступа.");
                 return;
             }
+            catch (UnauthorizedAccessException)
+            {
+                _dialogsService.ShowMessageBox("Ошибка реестра", @"Нет прав на запись в раздел реестра LocalMachine\Software\CardDispenserService.");
+                return;
+            }
 
             if (registryKey == null)
             {
@@ -264,6 +269,12 @@ namespace CardDispenserServiceSettings.ViewModel
             {
                 _dialogsService.ShowMessageBox("Ошибка реестра",
                     @"Раздел реестра LocalMachine\Software\CardDispenserService закрыт для доступа.");
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                _dialogsService.ShowMessageBox("Ошибка реестра",
+                    @"Нет прав на доступ к разделу реестра LocalMachine\Software\CardDispenserService.");
                 return false;
             }
 
