@@ -24,6 +24,7 @@ namespace GaldeDex.Cards
                     buildings.AddRange(CardsUtils.GetSharedFromByte(bytes[0][6 + i]).Select(b => (byte)(b + 8 * i)));
             Buildings = buildings;
             From = CardsUtils.FullTimeFromBytes(bytes[1][5], bytes[1][4], bytes[1][3], bytes[1][2], bytes[1][1], bytes[1][0]);
+            // As on guest and maintenance cards, the stored start date is 100 days before the real one.
             From = From.AddDays(100);
             Until = CardsUtils.FullTimeFromBytes(bytes[1][11], bytes[1][10], bytes[1][9], bytes[1][8], bytes[1][7], bytes[1][6]);
             // At most eight buildings in total pass, even though the masks can mark up to sixteen.

@@ -74,6 +74,8 @@ namespace GaldeDex.MifareEncoder
 
         public MifareEncoderError InitializeCom(int port, int baudRate)
         {
+            // A device opened before is closed first, so its handle is not lost.
+            Dispose();
             _deviceHandle = dc_init(port, baudRate);
             // dc_init returns a positive handle on success; other values are error codes.
             return _deviceHandle > 0 ? MifareEncoderError.Success : D3ErrorConvert(_deviceHandle);
@@ -81,6 +83,7 @@ namespace GaldeDex.MifareEncoder
 
         public MifareEncoderError InitializeUsb()
         {
+            Dispose();
             // Port 100 selects the USB connection on this library; the baud value goes along with
             // it.
             _deviceHandle = dc_init(100, 115200);
