@@ -164,6 +164,7 @@ namespace Security.Tests
         {
             Assert.Equal(ServiceResult.IncorrectParameter, Send<object>(_port, GuestCardRequest(99999)).result);
             Assert.Equal(ServiceResult.IncorrectParameter, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "{\"request\":2}")).result);
+            Assert.Equal(ServiceResult.IncorrectParameter, Serializer.Deserialize<TcpServerAnswer>(SendLine(_port, "{\"request\":2,\"args\":{\"building\":300}}")).result);
             var noRooms = GuestCardRequest(123456);
             noRooms.args.rooms = null;
             Assert.Equal(ServiceResult.IncorrectParameter, Send<object>(_port, noRooms).result);

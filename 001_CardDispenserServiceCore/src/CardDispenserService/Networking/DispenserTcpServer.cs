@@ -294,7 +294,16 @@ namespace CardDispenserService.Networking
             {
                 case RequestType.IssueGuestCard:
                     {
-                        var args = serializer.Deserialize<TcpClientRequest<IssueGuestCardRequestArgs>>(message).args;
+                        IssueGuestCardRequestArgs args;
+                        try
+                        {
+                            args = serializer.Deserialize<TcpClientRequest<IssueGuestCardRequestArgs>>(message).args;
+                        }
+                        catch
+                        {
+                            // A value that does not fit its field, such as building 300.
+                            return serializer.Serialize(TcpServerAnswer.CreateStateError(ServiceResult.IncorrectParameter));
+                        }
                         if (!_CheckIssueGuestCardRequestArgs(args))
                             return serializer.Serialize(TcpServerAnswer.CreateStateError(ServiceResult.IncorrectParameter));
 
